@@ -1,0 +1,8 @@
+/*
+ * Phrase-type enum whose only value, NONE, is zero.
+ */
+using UnityEngine;
+
+public enum EvetPhraseType {
+    NONE = 0
+}
