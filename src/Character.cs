@@ -2,12 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
 
-public class BonesInfo
-{
-    public Vector3 m_pos;
-    public Vector3 m_angles;
-}
-        
 public class Character : MonoBehaviour
 {
     public GameBoard m_board = null;

@@ -62,9 +62,8 @@ public class User
 	{
 		set
 		{
-			// Unlike the volume setters, this does not call Save, so the new count reaches disk
-			// only when something else marks the profile dirty.
 			m_coins = value;
+			Save();
 		}
 		get
 		{
