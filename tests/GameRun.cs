@@ -12,6 +12,9 @@ using Xunit;
 
 static class GameRun
 {
+	/// <summary>What the program printed since the last Start.</summary>
+	public static StringWriter Output;
+
 	public static GameBoard Board
 	{
 		get { return (GameBoard)Globals.gGameApp.Board; }
@@ -30,6 +33,8 @@ static class GameRun
 			user.SetFlagByName("was_tutorial", "yes");
 			user.Save(false);
 		}
+		Output = new StringWriter();
+		Console.SetOut(Output);
 		Host.Reset();
 		Globals.gTimeDigits.Clear();
 		Globals.gPlayCountToForceAds = 10;
@@ -39,6 +44,15 @@ static class GameRun
 		Host.LoadScene("loading");
 		Wait(1f);
 		return profile;
+	}
+
+	/// <summary>The profile as saved in the folder.</summary>
+	public static User SavedUser(string profile)
+	{
+		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", profile);
+		User user = new User();
+		user.Load();
+		return user;
 	}
 
 	public static void Wait(float seconds)
@@ -106,5 +120,13 @@ static class GameRun
 	{
 		Shoot(true);
 		Wait(0.7f);
+	}
+
+	/// <summary>Waits for the zombie to reach the hero and the round's end to open a dialog, with no error on the way.</summary>
+	public static void Die()
+	{
+		Assert.True(WaitFor(() => Globals.gGameApp.GetDialogsCount() > 0));
+		Wait(1.2f);
+		Assert.DoesNotContain("Error", Output.ToString());
 	}
 }
