@@ -5,7 +5,6 @@
  * prints the active objects, or those so named, as a tree.
  */
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using UnityEngine;
@@ -69,7 +68,7 @@ public static class Program
 	/// <summary>Clicks the active button of that name, pressing over its centre.</summary>
 	public static bool Press(string name)
 	{
-		Button button = Host.Roots.SelectMany(Subtree).Select(go => go.GetComponent<Button>())
+		Button button = Host.Objects.Select(go => go.GetComponent<Button>())
 			.FirstOrDefault(b => b != null && b.name == name && Host.IsClickable(b));
 		if (button == null)
 		{
@@ -78,11 +77,6 @@ public static class Program
 		}
 		Tap(Camera.main.WorldToScreenPoint(button.transform.position), button);
 		return true;
-	}
-
-	private static IEnumerable<GameObject> Subtree(GameObject go)
-	{
-		return new[] { go }.Concat(go.transform.Cast<Transform>().SelectMany(child => Subtree(child.gameObject)));
 	}
 
 	private static void Show(string name)

@@ -60,7 +60,8 @@ public static class CommonFunctions
 	}
 
 	/// <summary>
-	/// Puts the game text on the button's "text" child, in the first colour and the given size.
+	/// Puts the game text on the button's "text" child, in the first colour and the given size. The
+	/// second colour and the flag have no use on a plain Text.
 	/// </summary>
 	public static void SetButtonTextLabel(GameObject buttonObj, int textId, Color textColor, Color secondColor, int fontSize, bool flag = true)
 	{

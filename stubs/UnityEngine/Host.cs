@@ -42,6 +42,12 @@ namespace UnityEngine
 			get { return s_objects.Where(go => go.transform.parent == null).ToArray(); }
 		}
 
+		/// <summary>Every object of the scene in the tree's order, each before its children.</summary>
+		public static IEnumerable<GameObject> Objects
+		{
+			get { return Roots.SelectMany(Subtree); }
+		}
+
 		/// <summary>Replaces the scene at once: the objects not kept go, the builder runs, then every Awake.</summary>
 		public static void LoadScene(string sceneName)
 		{
@@ -274,7 +280,7 @@ namespace UnityEngine
 		private static Button ButtonAt(Vector3 point)
 		{
 			Button found = null;
-			foreach (GameObject go in Roots.SelectMany(Subtree))
+			foreach (GameObject go in Objects)
 			{
 				Button button = go.GetComponent<Button>();
 				RectTransform rect = go.transform as RectTransform;
