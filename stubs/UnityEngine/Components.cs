@@ -90,13 +90,11 @@ namespace UnityEngine
 	public enum RigidbodyType2D
 	{
 		Dynamic,
-		Kinematic,
-		Static
+		Kinematic
 	}
 
 	public enum ForceMode2D
 	{
-		Force,
 		Impulse
 	}
 
