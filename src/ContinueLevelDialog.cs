@@ -86,7 +86,9 @@ public class ContinueLevelDialog : Dialog {
         //
         if (buttonGr == m_noAdsButton.gameObject) {
             //
-            LeanTween.cancel(m_timerTween.uniqueId);
+            if (m_timerTween != null) {
+                LeanTween.cancel(m_timerTween.uniqueId);
+            }
             m_timerTween = null;
             //
             StartEndLevelDialog();
@@ -99,7 +101,9 @@ public class ContinueLevelDialog : Dialog {
             }
 
             //
-            LeanTween.cancel(m_timerTween.uniqueId);
+            if (m_timerTween != null) {
+                LeanTween.cancel(m_timerTween.uniqueId);
+            }
             m_timerTween = null;
 
             //

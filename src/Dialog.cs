@@ -188,9 +188,9 @@ public class Dialog : MonoBehaviour {
         //
         if (m_alphaAndScaleShow) {
             gameObject.transform.localScale = new Vector3(0f, 0f, 0f);
-            // easeOutBack overshoots slightly past 1 before settling; scale and alpha start
-            // together after the delay.
-            LeanTween.scale(gameObject, new Vector3(1f, 1f, 1f), time).setEase(LeanTweenType.easeOutBack).setDelay(delay);
+            // easeOutBack overshoots slightly past the full size before settling; scale and alpha
+            // start together after the delay.
+            LeanTween.scale(gameObject, new Vector3(1f, 1f, 1f) * Globals.gLowResScale, time).setEase(LeanTweenType.easeOutBack).setDelay(delay);
             LeanTween.alphaCanvas(dialogCanvasGroup, 1f, time).setDelay(delay);
         }
         else {
@@ -389,13 +389,13 @@ public class Dialog : MonoBehaviour {
     }
 
     /// <summary>
-    /// True only when scale x and y and the CanvasGroup alpha are all exactly 1, which is the state
-    /// the show tweens end in.
+    /// True only when scale x and y are exactly Globals.gLowResScale and the CanvasGroup alpha is
+    /// exactly 1, which is the state the show tweens end in.
     /// </summary>
     protected bool IfDialogWasFullShown() {
         //
         Vector3 scale = gameObject.GetComponent<RectTransform>().localScale;
-        if (scale.x != 1f || scale.y != 1f) {
+        if (scale.x != Globals.gLowResScale || scale.y != Globals.gLowResScale) {
             return false;
         }
 

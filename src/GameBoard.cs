@@ -608,7 +608,7 @@ public class GameBoard : BaseBoard {
             });
         }
 
-        if(!m_needStartSlowMode && Input.GetMouseButtonDown(0)) {
+        if(!m_needStartSlowMode && m_tutorialTap != null && Input.GetMouseButtonDown(0)) {
             m_player.GetComponent<Animator>().speed = 1f;
             Enemy.GetComponent<Animator>().speed = 1f;
             LTDescr moveToEnemyTween = Enemy.GetComponent<Character>().MoveToHeroTweenDescr;

@@ -118,7 +118,7 @@ public class			MusicManager : MonoBehaviour
 			BuildShuffledMusicFileNames();
 		}
 
-		string prevMusicFileName = string.Empty;
+		string prevMusicFileName = m_playedMusicFileName;
 		m_playedMusicFileName = m_usedMusicFileNames[0];
 		m_usedMusicFileNames.RemoveAt(0);
 

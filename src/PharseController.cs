@@ -43,11 +43,16 @@ public class			PharseController : MonoBehaviour
 		set
 		{
 			m_accelerated = value;
-			// Turning acceleration on drops queued events and frees the bubble state at once, and
-			// PushEvent ignores new events while it stays on.
+			// Turning acceleration on drops queued events, fades out a shown bubble and frees the
+			// bubble state at once, and PushEvent ignores new events while it stays on.
 			if (m_accelerated == true)
 			{
 				m_events.Clear();
+				if (m_onShowPhrase == true)
+				{
+					m_showTime = 0.0f;
+					HidePhrase();
+				}
 				m_onShowPhrase = false;
 			}
 		}
@@ -185,7 +190,10 @@ public class			PharseController : MonoBehaviour
 		
 		foreach (EvetPhraseType type in m_events)
 		{
-			res = type;
+			if (resPriority == -1)
+			{
+				res = type;
+			}
 			
 			int i = 0;
 			foreach (EvetPhraseType k in m_eventsProb.Keys)

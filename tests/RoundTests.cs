@@ -41,6 +41,7 @@ public class RoundTests
 	{
 		string profile = GameRun.Start(tutorialDone: false);
 		GameRun.StartRound();
+		GameRun.Tap();
 		Assert.True(GameRun.WaitFor(() => GameRun.Find("tutorial_tap") != null));
 		Assert.Equal("Tap when the marker is in the sector", GameRun.Label("tutorial_tap"));
 		Vector3 enemyPos = GameRun.Board.Enemy.transform.position;
@@ -54,6 +55,7 @@ public class RoundTests
 		Assert.Null(GameRun.Find("tutorial_tap"));
 		Assert.Equal("1", GameRun.Label("hit_count_label"));
 		Assert.Equal("yes", GameRun.SavedUser(profile).GetFlagByName("was_tutorial"));
+		Assert.DoesNotContain("Error", GameRun.Output.ToString());
 	}
 
 	[Fact]
@@ -170,19 +172,30 @@ public class RoundTests
 		Assert.Null(GameRun.Find("continue_level_dialog"));
 	}
 
-	[Fact]
-	public void NoAdsOpensTheEndLevelDialogAtOnce()
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void NoAdsOpensTheEndLevelDialogAtOnce(bool duringCountdown)
 	{
 		GameRun.Start();
 		GameRun.StartRound();
-		GameRun.Die();
+		if (duringCountdown)
+		{
+			GameRun.Die();
+		}
+		else
+		{
+			Assert.True(GameRun.WaitFor(() => GameRun.Find("continue_level_dialog") != null));
+		}
 		Assert.Equal("No, thanks", GameRun.Label("button_no_ads"));
 
 		Assert.True(Program.Press("button_no_ads"));
 
 		Assert.NotNull(GameRun.Find("end_level_dialog"));
-		GameRun.Wait(1f);
+		GameRun.Wait(6f);
 		Assert.Null(GameRun.Find("continue_level_dialog"));
+		Assert.Equal(1, Globals.gGameApp.GetDialogsCount());
+		Assert.DoesNotContain("Error", GameRun.Output.ToString());
 	}
 
 	[Fact]
