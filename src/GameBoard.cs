@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 
 public class GameBoard : BaseBoard {
-    private GameBordState m_state;
+    private GameBoardState m_state;
 
     private Text m_tapToStartText;
 
@@ -328,7 +328,7 @@ public class GameBoard : BaseBoard {
     public void SetMenuState() {
         Globals.gWasContinueLevel = false;
 
-        m_state = GameBordState.MENU_STATE;
+        m_state = GameBoardState.MENU_STATE;
 
         Destroy(m_player);
         for (int i = 0; i < m_enemies.Count; i++) {
@@ -485,7 +485,7 @@ public class GameBoard : BaseBoard {
 
         CanvasGroup fadeCG = Globals.gGameApp.Fade.gameObject.GetComponent<CanvasGroup>();
         if (fadeCG.alpha == 0f) {
-            if (m_state == GameBordState.MENU_STATE) {
+            if (m_state == GameBoardState.MENU_STATE) {
                 if (m_needStartTapToStartCG) {
                     m_needStartTapToStartCG = false;
                     ShowTapToStartLabel();
@@ -494,7 +494,7 @@ public class GameBoard : BaseBoard {
                     StartGame();
                 }
             }
-            else if (m_state == GameBordState.GAME_STATE) {
+            else if (m_state == GameBoardState.GAME_STATE) {
                 UpdateTutorial();       
                 UpdatePunchState();
                 UpdateSpawnState();
@@ -544,7 +544,7 @@ public class GameBoard : BaseBoard {
     }
 
     private void StartGame() {
-        m_state = GameBordState.GAME_STATE;
+        m_state = GameBoardState.GAME_STATE;
 
         Globals.gPlayCountToForceAds -= 1;
         if (Globals.gPlayCountToForceAds < 0) {

@@ -79,8 +79,8 @@ public class PartsTests
 	public void PhraseBubbleStandsOnTheFightersSideAndDropsEventsItHasNoChanceFor()
 	{
 		Host.Reset();
-		PharseController enemy = new GameObject("enemy", typeof(PharseController)).GetComponent<PharseController>();
-		PharseController player = new GameObject("player", typeof(PharseController)).GetComponent<PharseController>();
+		PhraseController enemy = new GameObject("enemy", typeof(PhraseController)).GetComponent<PhraseController>();
+		PhraseController player = new GameObject("player", typeof(PhraseController)).GetComponent<PhraseController>();
 		enemy.Init(true);
 		player.Init(false);
 
@@ -89,14 +89,14 @@ public class PartsTests
 		Assert.Equal(-200f, player.transform.Find("battle_phrase_bubble").localPosition.x);
 		Assert.Equal(-1f, player.transform.Find("battle_phrase_bubble").Find("back").localScale.x);
 
-		enemy.PushEvent(EvetPhraseType.NONE);
+		enemy.PushEvent(EventPhraseType.NONE);
 		Assert.False(enemy.IsPhraseWasShown());
 		Program.Wait(0.1f);
 		Assert.True(enemy.IsPhraseWasShown());
 		Assert.Equal(0f, bubble.GetComponent<CanvasGroup>().alpha);
 
 		player.Accelerated = true;
-		player.PushEvent(EvetPhraseType.NONE);
+		player.PushEvent(EventPhraseType.NONE);
 		Assert.True(player.IsPhraseWasShown());
 	}
 

@@ -3,6 +3,6 @@
  */
 using UnityEngine;
 
-public enum EvetPhraseType {
+public enum EventPhraseType {
     NONE = 0
 }

@@ -3,7 +3,7 @@
  */
 using UnityEngine;
 
-public enum GameBordState {
+public enum GameBoardState {
     MENU_STATE = 0,
     GAME_STATE
 }

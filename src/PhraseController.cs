@@ -11,17 +11,17 @@ using UnityEngine;
 using UnityEngine.UI;
 
 
-public class			PharseController : MonoBehaviour 
+public class			PhraseController : MonoBehaviour 
 {
 	private GameObject 				m_bubble;
 	private Text					m_phraseLabel;
 
-	private List<EvetPhraseType>	m_events = new List<EvetPhraseType>();
+	private List<EventPhraseType>	m_events = new List<EventPhraseType>();
 	/// <summary>
 	/// Per-event show chance in percent; the rest up to 100 is the skip weight. An event type with
 	/// no entry asserts and clears the queue.
 	/// </summary>
-	private Dictionary<EvetPhraseType, int>	m_eventsProb = new Dictionary<EvetPhraseType, int>();
+	private Dictionary<EventPhraseType, int>	m_eventsProb = new Dictionary<EventPhraseType, int>();
 
 	private bool					m_accelerated;
 	
@@ -29,7 +29,7 @@ public class			PharseController : MonoBehaviour
 	private float					m_showTime = 0;
 	
 	// Constructor
-	public PharseController()
+	public PhraseController()
 	{
 	}
 
@@ -87,14 +87,14 @@ public class			PharseController : MonoBehaviour
 		CanvasGroup canvasGroup = m_bubble.GetComponent<CanvasGroup>();
 		canvasGroup.alpha = 0.0f;
 
-		InitEvetsProb();
+		InitEventsProb();
 	}
 
-	private void InitEvetsProb()
+	private void InitEventsProb()
 	{
 	}
 	
-	public void PushEvent(EvetPhraseType type)
+	public void PushEvent(EventPhraseType type)
 	{
 		if (m_accelerated == true)
 		{
@@ -104,7 +104,7 @@ public class			PharseController : MonoBehaviour
 		m_events.Add(type);
 	}
 	
-	private void ShowPhrase(EvetPhraseType type)
+	private void ShowPhrase(EventPhraseType type)
 	{
 		m_onShowPhrase = true;
 
@@ -157,19 +157,19 @@ public class			PharseController : MonoBehaviour
 				return;
 			}
 			
-			EvetPhraseType highPrioriyType = GetHighPriorityEvent();
-			if (m_eventsProb.ContainsKey(highPrioriyType) == true)
+			EventPhraseType highPriorityType = GetHighPriorityEvent();
+			if (m_eventsProb.ContainsKey(highPriorityType) == true)
 			{
 				// Example: a chance of 30 makes "show" cover [0,30) and "skip" [30,100), so the
 				// bubble appears about 30% of the time. The queue is cleared either way.
 				RandomProb prob = new RandomProb();
-				prob.AddValue("show", m_eventsProb[highPrioriyType]);
-				prob.AddValue("skip", 100 - m_eventsProb[highPrioriyType]);
+				prob.AddValue("show", m_eventsProb[highPriorityType]);
+				prob.AddValue("skip", 100 - m_eventsProb[highPriorityType]);
 				
 				string val = prob.GetRandomValue();
 				if (val == "show")
 				{
-					ShowPhrase(highPrioriyType);
+					ShowPhrase(highPriorityType);
 				}
 				
 				m_events.Clear();
@@ -183,12 +183,12 @@ public class			PharseController : MonoBehaviour
 		}
 	}
 	
-	public EvetPhraseType GetHighPriorityEvent()
+	public EventPhraseType GetHighPriorityEvent()
 	{
-		EvetPhraseType res = EvetPhraseType.NONE;
+		EventPhraseType res = EventPhraseType.NONE;
 		int resPriority = -1;
 		
-		foreach (EvetPhraseType type in m_events)
+		foreach (EventPhraseType type in m_events)
 		{
 			if (resPriority == -1)
 			{
@@ -196,7 +196,7 @@ public class			PharseController : MonoBehaviour
 			}
 			
 			int i = 0;
-			foreach (EvetPhraseType k in m_eventsProb.Keys)
+			foreach (EventPhraseType k in m_eventsProb.Keys)
 			{
 				if (k == type && i > resPriority)
 				{
