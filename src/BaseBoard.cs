@@ -94,7 +94,7 @@ public class BaseBoard : MonoBehaviour
 	{
 		if (Input.GetMouseButtonDown(0) && m_dialogs.Count > 0)
 		{
-			m_dialogs[m_dialogs.Count - 1].GetComponent<Dialog>().CheckClickOutOffDialog();
+			m_dialogs[m_dialogs.Count - 1].GetComponent<Dialog>().CheckClickOutOfDialog();
 		}
 	}
 }

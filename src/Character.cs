@@ -45,7 +45,7 @@ public class Character : MonoBehaviour
 
     private Dictionary<string, BonesInfo> m_bonesPosInfo = new Dictionary<string, BonesInfo>();
 
-    private Collider2D m_objToApplayForce = null;
+    private Collider2D m_objToApplyForce = null;
     private Vector2 m_dirForAddForce;
 
     private int m_updateCount = 0;
@@ -497,7 +497,7 @@ public class Character : MonoBehaviour
 
     private void AddForce()
     {
-        if ( m_objToApplayForce )
+        if ( m_objToApplyForce )
         {
             float dir = 1.0f;
             if( !m_enemy )
@@ -519,7 +519,7 @@ public class Character : MonoBehaviour
                 m_dirForAddForce = new Vector2( 1.0f, 1.0f );
             }
 
-            Rigidbody2D body = m_objToApplayForce.gameObject.GetComponent< Rigidbody2D >();
+            Rigidbody2D body = m_objToApplyForce.gameObject.GetComponent< Rigidbody2D >();
             
             if ( body.bodyType == RigidbodyType2D.Dynamic )
             {
@@ -709,7 +709,7 @@ public class Character : MonoBehaviour
             int rand = UnityEngine.Random.Range( 0, 100 );
             if ( rand < 30 )
             {
-                BrakRandomBodyPart();
+                BreakRandomBodyPart();
             }
         }        
     }
@@ -748,7 +748,7 @@ public class Character : MonoBehaviour
             if ( randValue == 1 )
             {
                 Transform converter = transform.Find("PIVOT_MAIN").Find("body").Find("PIVOT_HEAD").Find("head");
-                m_objToApplayForce = converter.gameObject.GetComponent< Collider2D >();
+                m_objToApplyForce = converter.gameObject.GetComponent< Collider2D >();
 
                 m_dirForAddForce = new Vector2( 1.0f, 0.0f );
                 float randDir = Random.Range( -0.3f, 0.3f );
@@ -758,7 +758,7 @@ public class Character : MonoBehaviour
             else 
             {
                 Transform converter = transform.Find("PIVOT_MAIN").Find("body");
-                m_objToApplayForce = converter.gameObject.GetComponent< Collider2D >();
+                m_objToApplyForce = converter.gameObject.GetComponent< Collider2D >();
 
                 m_dirForAddForce = new Vector2( 1.0f, 0.0f );
                 float randDir = Random.Range( 0.0f, 0.3f );
@@ -769,7 +769,7 @@ public class Character : MonoBehaviour
         else 
         {
             Transform converter = transform.Find("PIVOT_MAIN").Find("PIVOT_BODY").Find("body");
-            m_objToApplayForce = converter.gameObject.GetComponent< Collider2D >();
+            m_objToApplyForce = converter.gameObject.GetComponent< Collider2D >();
 
             m_dirForAddForce = new Vector2( 1.0f, 0.0f );
             float randDir = Random.Range( 0.0f, 0.3f );
@@ -785,7 +785,7 @@ public class Character : MonoBehaviour
             GameObject bloodFxObj = GameObject.Instantiate( m_board.m_bloodFxPrefab );
             bloodFxObj.transform.SetParent( m_board.m_interfaceLayer.transform );
             bloodFxObj.transform.localScale = new Vector3( 0.5f * Globals.gLowResScale, 0.5f * Globals.gLowResScale, 0.5f );
-            bloodFxObj.transform.position = m_objToApplayForce.transform.position;
+            bloodFxObj.transform.position = m_objToApplyForce.transform.position;
 
             LeanTween.delayedCall( 2.0f, () =>
             {
@@ -816,7 +816,7 @@ public class Character : MonoBehaviour
         else
         {
             randSprIndex = Globals.gRand.Next( 2, 4 );
-            Vector3 zombiePos = m_objToApplayForce.transform.position;
+            Vector3 zombiePos = m_objToApplyForce.transform.position;
             Vector3 spawnPos = m_board.m_backObj.transform.Find("spawn_blood_pos").position;
             spawnPos.y = zombiePos.y;
             bloodOnWall.transform.position = spawnPos;
@@ -843,7 +843,7 @@ public class Character : MonoBehaviour
         });
     }
 
-    private void BrakRandomBodyPart()
+    private void BreakRandomBodyPart()
     {
         if ( !IsEnemy )
         {

@@ -3,7 +3,7 @@
  * optionally growing its scale as well. Hide fades it out, and when the fade ends the dialog is
  * unregistered from the app and the board. Each frame, Update checks whether another dialog covers
  * this one. A covered dialog blocks its input and lowers an internal darkness value; an uncovered
- * one unblocks and raises it. CheckClickOutOffDialog closes the dialog when a click lands outside
+ * one unblocks and raises it. CheckClickOutOfDialog closes the dialog when a click lands outside
  * its screen rectangle. Subclasses set m_dialogType in Awake, and every dialog object needs a
  * CanvasGroup and a RectTransform.
  */
@@ -53,7 +53,7 @@ public class Dialog : MonoBehaviour {
     /// When not null, this list is passed to GetDialogsCount when deciding whether this dialog
     /// counts as the only one open.
     /// </summary>
-    protected List<DialogTypes> m_skipTypesToApplayDarkColor = null;
+    protected List<DialogTypes> m_skipTypesToApplyDarkColor = null;
     
     protected bool m_modal = true;
     public bool IsModal {
@@ -85,7 +85,7 @@ public class Dialog : MonoBehaviour {
     /// The last darkness value recorded. A difference from m_darkColor triggers the one-time text
     /// colour setup.
     /// </summary>
-    private float m_applaydDarkColor = 1f;
+    private float m_appliedDarkColor = 1f;
     public float MaxDarkColor {
         get {
             return m_maxDarkColor;
@@ -111,7 +111,7 @@ public class Dialog : MonoBehaviour {
     /// <summary>
     /// Lets BlockClick run once per change of covered state rather than every frame.
     /// </summary>
-    bool m_dialogInteractibleDisabledOnDarkColor = false;
+    bool m_dialogInteractableDisabledOnDarkColor = false;
 
     private bool m_alphaAndScaleShow = false;
     public bool AlphaAndScaleShow {
@@ -207,7 +207,7 @@ public class Dialog : MonoBehaviour {
 
     //
     public virtual void HideDialog(float time, float delay = 0.1f) {
-        // Set first, so CheckClickOutOffDialog ignores clicks during the fade-out.
+        // Set first, so CheckClickOutOfDialog ignores clicks during the fade-out.
         m_onClose = true;
         time = 0.6f;
         //
@@ -251,7 +251,7 @@ public class Dialog : MonoBehaviour {
     //
     private bool IsDialogShouldBeDarken() {
         //
-        if (m_skipTypesToApplayDarkColor == null) {
+        if (m_skipTypesToApplyDarkColor == null) {
             //
             if (Globals.gGameApp.GetDialogsCount() == 1) {
                 // When exactly one dialog is counted, this one is taken as alone and stays bright.
@@ -260,7 +260,7 @@ public class Dialog : MonoBehaviour {
         }
         else {
             //
-            if (Globals.gGameApp.GetDialogsCount(m_skipTypesToApplayDarkColor) == 1) {
+            if (Globals.gGameApp.GetDialogsCount(m_skipTypesToApplyDarkColor) == 1) {
                 //
                 return false;
             }
@@ -284,8 +284,8 @@ public class Dialog : MonoBehaviour {
     private void UpdateDarkColor() {
         //
         if (IsDialogShouldBeDarken()) {
-            if (!m_dialogInteractibleDisabledOnDarkColor) {
-                m_dialogInteractibleDisabledOnDarkColor = true;
+            if (!m_dialogInteractableDisabledOnDarkColor) {
+                m_dialogInteractableDisabledOnDarkColor = true;
                 BlockClick(true);
             }
             
@@ -294,8 +294,8 @@ public class Dialog : MonoBehaviour {
             m_darkColor = CommonFunctions.ClampDown(m_darkColor, 0.5f);
         }
         else {
-            if (m_dialogInteractibleDisabledOnDarkColor) {
-                m_dialogInteractibleDisabledOnDarkColor = false;
+            if (m_dialogInteractableDisabledOnDarkColor) {
+                m_dialogInteractableDisabledOnDarkColor = false;
                 BlockClick(false);
             }
             //
@@ -304,13 +304,13 @@ public class Dialog : MonoBehaviour {
         }
 
         //
-        if (m_darkColor != m_applaydDarkColor) {
+        if (m_darkColor != m_appliedDarkColor) {
             //
             if (m_textElementInitialColors == null) {
                 InitAllTextColors();
             }
             //
-            m_applaydDarkColor = m_darkColor;
+            m_appliedDarkColor = m_darkColor;
         }
     }
 
@@ -341,7 +341,7 @@ public class Dialog : MonoBehaviour {
     /// Does nothing while the dialog is closing, before it is fully shown, when click-out closing
     /// is off, or while a scene loads.
     /// </summary>
-    public void CheckClickOutOffDialog() {
+    public void CheckClickOutOfDialog() {
         //
         if (m_onClose) {
             return;

@@ -16,7 +16,7 @@ public class			MusicManager : MonoBehaviour
 
 	private float			m_audioClipTime;
 
-	private	AudioSource		m_audioSourse;
+	private	AudioSource		m_audioSource;
 	private	bool			m_inited;
 
 	private List<string>	m_allMusicFileNames = new List<string>();
@@ -49,8 +49,8 @@ public class			MusicManager : MonoBehaviour
 	{
 		m_instance = this;
 
-		m_audioSourse = GetComponent<AudioSource>();
-		m_audioSourse.volume = 1.0f;
+		m_audioSource = GetComponent<AudioSource>();
+		m_audioSource.volume = 1.0f;
 
 		InitPossibleMusicTracks();
 
@@ -128,11 +128,11 @@ public class			MusicManager : MonoBehaviour
 			m_usedMusicFileNames.RemoveAt(0);
 		}
 
-		m_audioSourse.clip = Resources.Load<AudioClip>(m_playedMusicFileName);
-		m_audioClipTime = m_audioSourse.clip.length;
+		m_audioSource.clip = Resources.Load<AudioClip>(m_playedMusicFileName);
+		m_audioClipTime = m_audioSource.clip.length;
 
-		m_audioSourse.volume = 0.0f;
-		m_audioSourse.Play();
+		m_audioSource.volume = 0.0f;
+		m_audioSource.Play();
 
 		FadeUpMusicVolume(5.0f);
 
@@ -141,29 +141,29 @@ public class			MusicManager : MonoBehaviour
 
 	public void FadeUpMusicVolume(float time = 5.0f)
 	{
-		float startValue = m_audioSourse.volume;
+		float startValue = m_audioSource.volume;
 		LeanTween.value(gameObject, startValue, 1.0f, time).setOnUpdate( (float value) => { SetVolume(value); } );
 	}
 
 	public void FadeDownMusicVolume(System.Action onComplete = null, float time = 5.0f)
 	{
-		float startValue = m_audioSourse.volume;
+		float startValue = m_audioSource.volume;
 		LeanTween.value(gameObject, startValue, 0.0f, time).setOnUpdate( (float value) => { SetVolume(value); } ).setOnComplete(onComplete);
 	}
 
 	public void SetVolume(float volumeValue)
 	{
-		if (m_audioSourse != null)
+		if (m_audioSource != null)
 		{
-			m_audioSourse.volume = volumeValue;
+			m_audioSource.volume = volumeValue;
 		}
 	}
 
 	public void StopMusic()
 	{
-		if (m_audioSourse != null)
+		if (m_audioSource != null)
 		{
-			m_audioSourse.Stop();
+			m_audioSource.Stop();
 		}
 	}
 

@@ -19,7 +19,7 @@ public class			SoundsManager : MonoBehaviour
 
 	private bool		m_inited;
 
-	private List<AudioSource>			m_audioSourses = new List<AudioSource>();
+	private List<AudioSource>			m_audioSources = new List<AudioSource>();
 	private Dictionary<string, AudioClip>	m_loadedAudioClips = new Dictionary<string, AudioClip>();
 
 	// Constructor
@@ -41,10 +41,10 @@ public class			SoundsManager : MonoBehaviour
 	{
 		m_instance = this;
 
-		AudioSource[] audioSourses = GetComponents<AudioSource>();
-		for (int i = 0; i < audioSourses.Length; ++i)
+		AudioSource[] audioSources = GetComponents<AudioSource>();
+		for (int i = 0; i < audioSources.Length; ++i)
 		{
-			m_audioSourses.Add(audioSourses[i]);
+			m_audioSources.Add(audioSources[i]);
 		}
 
 		SetVolume(1.0f);
@@ -55,9 +55,9 @@ public class			SoundsManager : MonoBehaviour
 	// Public methods
 	public void SetVolume(float volumeValue)
 	{
-		for (int i = 0; i < m_audioSourses.Count; ++i)
+		for (int i = 0; i < m_audioSources.Count; ++i)
 		{
-			m_audioSourses[i].volume = volumeValue;
+			m_audioSources[i].volume = volumeValue;
 		}
 	}
 
@@ -120,7 +120,7 @@ public class			SoundsManager : MonoBehaviour
 	
 	private AudioSource GetFreeAudioSource()
 	{
-		foreach(AudioSource src in m_audioSourses)
+		foreach(AudioSource src in m_audioSources)
 		{
 			if (src.isPlaying == true)
 			{
