@@ -747,8 +747,8 @@ public class Character : MonoBehaviour
             int randValue = Globals.gRand.Next( 1, 3 );
             if ( randValue == 1 )
             {
-                Transform converter = transform.Find("PIVOT_MAIN").Find("body").Find("PIVOT_HEAD").Find("head");
-                m_objToApplyForce = converter.gameObject.GetComponent< Collider2D >();
+                Transform partTrans = transform.Find("PIVOT_MAIN").Find("body").Find("PIVOT_HEAD").Find("head");
+                m_objToApplyForce = partTrans.gameObject.GetComponent< Collider2D >();
 
                 m_dirForAddForce = new Vector2( 1.0f, 0.0f );
                 float randDir = Random.Range( -0.3f, 0.3f );
@@ -757,8 +757,8 @@ public class Character : MonoBehaviour
             }
             else 
             {
-                Transform converter = transform.Find("PIVOT_MAIN").Find("body");
-                m_objToApplyForce = converter.gameObject.GetComponent< Collider2D >();
+                Transform partTrans = transform.Find("PIVOT_MAIN").Find("body");
+                m_objToApplyForce = partTrans.gameObject.GetComponent< Collider2D >();
 
                 m_dirForAddForce = new Vector2( 1.0f, 0.0f );
                 float randDir = Random.Range( 0.0f, 0.3f );
@@ -768,8 +768,8 @@ public class Character : MonoBehaviour
         }
         else 
         {
-            Transform converter = transform.Find("PIVOT_MAIN").Find("PIVOT_BODY").Find("body");
-            m_objToApplyForce = converter.gameObject.GetComponent< Collider2D >();
+            Transform partTrans = transform.Find("PIVOT_MAIN").Find("PIVOT_BODY").Find("body");
+            m_objToApplyForce = partTrans.gameObject.GetComponent< Collider2D >();
 
             m_dirForAddForce = new Vector2( 1.0f, 0.0f );
             float randDir = Random.Range( 0.0f, 0.3f );

@@ -41,8 +41,8 @@ public class EndLevelDialog : Dialog {
         Text resultValueText = transform.Find("result_label").gameObject.GetComponent<Text>();
         resultValueText.text = currentResult.ToString();
 
-        Text gemsText = transform.Find("coins_label").gameObject.GetComponent<Text>();
-        gemsText.text = coinsCount.ToString();
+        Text coinsText = transform.Find("coins_label").gameObject.GetComponent<Text>();
+        coinsText.text = coinsCount.ToString();
 
         InitButtons();
     }

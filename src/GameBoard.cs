@@ -440,11 +440,11 @@ public class GameBoard : BaseBoard {
     }
 
     private void SetNewSortingOrder(GameObject obj) {
-        SpriteRenderer sortingOrder = obj.GetComponent<SpriteRenderer>();
-        if (sortingOrder) {
-            int newSortingOrder = sortingOrder.sortingOrder;
+        SpriteRenderer sr = obj.GetComponent<SpriteRenderer>();
+        if (sr) {
+            int newSortingOrder = sr.sortingOrder;
             newSortingOrder += m_maxCharacterSortingIdx * m_spawnId;
-            sortingOrder.sortingOrder = newSortingOrder;
+            sr.sortingOrder = newSortingOrder;
         }
 
         foreach (Transform trans in obj.transform) {

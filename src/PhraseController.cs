@@ -67,12 +67,12 @@ public class			PhraseController : MonoBehaviour
 
 		// x is -200 for the player and 200 for the enemy, which puts the bubble on opposite sides.
 		// The back image is flipped horizontally for the player.
-		Vector3 scaleByPlayer = new Vector3(-200.0f, 550.0f, 0.0f);
+		Vector3 posByPlayer = new Vector3(-200.0f, 550.0f, 0.0f);
 		if (isEnemy == true)
 		{
-			scaleByPlayer.x = 200.0f;
+			posByPlayer.x = 200.0f;
 		}
-		m_bubble.transform.localPosition = scaleByPlayer;
+		m_bubble.transform.localPosition = posByPlayer;
 
 		GameObject back = m_bubble.transform.Find("back").gameObject;
 		Vector3 backLocalScale = new Vector3(1.0f, 1.0f, 1.0f);
