@@ -678,7 +678,7 @@ public class Character : MonoBehaviour
             }
             else
             {
-                GameObject.Destroy( m_bossHealthBar.gameObject );
+                GameObject.Destroy( m_bossHealthBar );
             }
         }
         

@@ -78,7 +78,6 @@ public class DevToDevRealization
 		if(!m_needSendEvents)
 			return;
 
-		string userId = DevToDev.Analytics.UserId;
 		string islandString = islandId.ToString();
 		if(islandString.Length == 1)
 			islandString = "0" + islandString;
@@ -93,7 +92,6 @@ public class DevToDevRealization
 		if(!m_needSendEvents)
 			return;
 
-		string userId = DevToDev.Analytics.UserId;
 		string islandString = islandId.ToString();
 		if(islandString.Length == 1)
 			islandString = "0" + islandString;

@@ -128,8 +128,7 @@ public class GameBoard : BaseBoard {
         scale.x *= Globals.gLowResScale; scale.y *= Globals.gLowResScale; scale.z *= Globals.gLowResScale;
         m_backObj.transform.localScale = scale;
 
-        GameObject zombiePosLimit = m_backObj.transform.Find("zombie_pos_limit").gameObject;
-        m_zombiePosLimit = zombiePosLimit.transform.position;
+        m_zombiePosLimit = m_backObj.transform.Find("zombie_pos_limit").position;
     }
 
     private void InitHud() {
@@ -741,7 +740,7 @@ public class GameBoard : BaseBoard {
     }
 
     public void AddShootFX(Transform characterTrans) {
-        GameObject shotFxObj = (GameObject)Instantiate(m_shootFxPrefab);
+        GameObject shotFxObj = Instantiate(m_shootFxPrefab);
         shotFxObj.transform.SetParent(m_interfaceLayer.transform);
         shotFxObj.transform.localScale = new Vector3(1f, 1f, 1f);
         GameObject gunShootFxDummy = characterTrans.Find("PIVOT_MAIN").Find("PIVOT_BODY").Find("gun").Find("shoot_fx_dummy").gameObject;
@@ -756,15 +755,14 @@ public class GameBoard : BaseBoard {
             Destroy(shotFxObj);
         });
 
-        GameObject shellObj = (GameObject)Instantiate(m_shellPrefab);
+        GameObject shellObj = Instantiate(m_shellPrefab);
         shellObj.transform.SetParent(m_characterLayer.transform);
         shellObj.transform.localScale = new Vector3(1f, 1f, 1f);
 
         m_player.GetComponent<Character>().DisableCollisionWithGO(shellObj);
         Enemy.GetComponent<Character>().DisableCollisionWithGO(shellObj);
         Transform pivotSleeve = characterTrans.Find("PIVOT_MAIN").Find("PIVOT_BODY").Find("gun").Find("shell_pos_dummy");
-        GameObject pivotSleeveObj = pivotSleeve.gameObject;
-        shellObj.transform.position = pivotSleeveObj.transform.position;
+        shellObj.transform.position = pivotSleeve.position;
         Rigidbody2D rb = shellObj.GetComponent<Rigidbody2D>();
         if(rb) {
             Vector3 force = new Vector3(-1f, Random.Range(0.5f, 1f));

@@ -43,7 +43,6 @@ public class RandomProb
 		// Example: weights 30 and 70 give [0,30) and [30,100), so a draw of 0.42 becomes 42 and
 		// picks the second value. With nothing added, it returns the empty string.
 		float randomNumber = Random.Range(0, 1.0f) * m_maximum;
-		string ret = string.Empty;
 		
 		for (int i = 0; i < m_values.Count; ++i)
 		{
@@ -53,6 +52,6 @@ public class RandomProb
 			}
 		}
 		
-		return(ret);
+		return(string.Empty);
 	}
 }

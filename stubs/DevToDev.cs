@@ -10,13 +10,9 @@ namespace DevToDev
 {
 	public static class Analytics
 	{
-		/// <summary>Made once when Initialize runs.</summary>
-		public static string UserId { get; private set; }
-
 		public static void Initialize(string appId, string secretKey)
 		{
-			UserId = Guid.NewGuid().ToString("N");
-			Send("Initialize", "app " + appId + ", user " + UserId);
+			Send("Initialize", "app " + appId);
 		}
 
 		public static void CurrentLevel(int level)

@@ -160,7 +160,7 @@ public class PartsTests
 		DevToDevRealization.EndProgressionEvent(3, 7, 0, 0, 0, 0);
 
 		string sent = output.ToString();
-		Assert.Contains("Initialize: app YOUR_DEVTODEV_APP_ID, user " + DevToDev.Analytics.UserId, sent);
+		Assert.Contains("Initialize: app YOUR_DEVTODEV_APP_ID", sent);
 		Assert.Contains("CurrentLevel: level 3", sent);
 		Assert.Contains("LevelUp: level 4", sent);
 		Assert.Contains("RealPayment: transaction t-1, big pack, price 2 USD", sent);
