@@ -61,7 +61,7 @@ public class ContinueLevelDialog : Dialog {
 
     private void InitButtons() {
         //
-        Color disableTextColor = new Color(0.8784314f, 0.8784314f, 0.8784314f);
+        Color disableTextColor = new Color(224f / 255f, 224f / 255f, 224f / 255f);
         Color activeTextColor = Color.white;
 
         //
